@@ -625,7 +625,6 @@ namespace ParkingSensorsProgrammer
             // 
             // Port_Connection
             // 
-            this.Port_Connection.ReceivedBytesThreshold = 4;
             // 
             // label3
             // 
