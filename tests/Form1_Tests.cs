@@ -58,7 +58,8 @@ public class Form1_Tests
     [Fact]
     public void Open_File_Lists_Its_Versions_And_Enables_Burning()
     {
-        using (Form1 Form = Ui.Show_Form1("/dev/ttyS0", Two_Versions))
+        using (Serial_Line Line = new Serial_Line())
+        using (Form1 Form = Ui.Show_Form1(Line.Program_End, Two_Versions))
         {
             ComboBox Version_Id = Ui.Field<ComboBox>(Form, "Version_Id_Combo_Box");
 

@@ -78,7 +78,7 @@ static class Ui
         Messages.Clear();
         File_To_Open = File_Name;
         Dialog_Timer.Tick += (sender, e) => Answer_Dialogs();
-        Form.FormClosed += (sender, e) => Dialog_Timer.Dispose();
+        Form.Disposed += (sender, e) => Dialog_Timer.Dispose();
         Dialog_Timer.Start();
         Form.Show();
         Field<ComboBox>(Form, "Com_Id_Combo_Box").SelectedItem = Port_Name;
@@ -124,7 +124,7 @@ static class Ui
                 Messages.Add(Open_Form.Text + ": " + Text_Field.GetValue(Open_Form));
                 Open_Form.Close();
             }
-            else if (Open_Form is Form1 == false)
+            else if (!(Open_Form is Form1))
             {
                 Control Name_Box = Find(Open_Form, Item => Item is ComboBox && Item.Text == "*.ini");
                 Control Open_Button = Find(Open_Form, Item => Item is Button && Item.Text.Replace("&", "") == "Open");
