@@ -179,9 +179,11 @@ namespace ParkingSensorsProgrammer
                 Set_Button_States(true);
 
             }
-            catch (Exception)
+            catch (Exception xx)
             {
                 Do_Disconnect_Operations();
+
+                MessageBox.Show(xx.Message, "Programmer Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -834,9 +836,11 @@ namespace ParkingSensorsProgrammer
 
                 }
             }
-            catch (Exception)
+            catch (Exception xx)
             {
                 Do_Disconnect_Operations();
+
+                MessageBox.Show(xx.Message, "Programmer Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
         }
@@ -859,9 +863,11 @@ namespace ParkingSensorsProgrammer
                 Device_Ver_Resault.Text = "";
                 Set_Button_States(true);
             }
-            catch (Exception)
+            catch (Exception xx)
             {
                 Do_Disconnect_Operations();
+
+                MessageBox.Show(xx.Message, "Programmer Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
         }

@@ -99,6 +99,22 @@ public class Form1_Tests
     }
 
     [Fact]
+    public void Requests_On_A_Port_That_Cannot_Be_Opened_Say_Why()
+    {
+        Serial_Line Line = new Serial_Line();
+
+        using (Form1 Form = Ui.Show_Form1(Line.Program_End))
+        {
+            Line.Dispose();
+            Ui.Field<TextBox>(Form, "txtSerial").Text = "5A";
+            Ui.Field<Button>(Form, "Load_Version_Button").PerformClick();
+            Ui.Click(Form, "btnSetSerial_Click");
+            Ui.Click(Form, "btnGetSerial_Click");
+            Assert.Equal(3, Ui.Messages.Count(Message => Message.StartsWith("Programmer Error: ")));
+        }
+    }
+
+    [Fact]
     public void Start_Burning_Serves_The_Chosen_Versions_Blocks()
     {
         using (Serial_Line Line = new Serial_Line())
