@@ -251,7 +251,6 @@ namespace ParkingSensorsProgrammer
             ushort Address;
             int Progress;
             VERSION_UPGRADE_INI File_Data = new VERSION_UPGRADE_INI();
-            Enet3_Manager m;
 
             // Only a 4-byte frame counts as an acknowledgement. Bytes 1 and 2 carry the address
             // the unit asks for next, high byte first. For example, 0x12 then 0x34 gives 0x1234.
@@ -277,11 +276,9 @@ namespace ParkingSensorsProgrammer
                     if (Address == 0xFFFF)					// Program end Message
                     {
                         Reset_Communication_Variabels();
-                        m = ENET3;
-                        m.Do_Init();
                         // Clearing Process_Version_Upgrade_Protocol and the upgrade flag takes
                         // ENET3 and the timer out of upgrade mode before the port is closed.
-                        m.Process_Version_Upgrade_Protocol = false;
+                        ENET3.Process_Version_Upgrade_Protocol = false;
                         ENET3.Do_Init();
 
                             Do_Disconnect_Operations();
@@ -294,7 +291,7 @@ namespace ParkingSensorsProgrammer
                         // The percentage comes from the calculator built for this file and section
                         // when burning started. It must not exceed the progress bar's maximum, or
                         // setting Value throws.
-                        Progress = (int)(Upgrade_Progress_Calculator.Calculate_Progress_Percentage(Address) );
+                        Progress = Upgrade_Progress_Calculator.Calculate_Progress_Percentage(Address);
                         Progress_Bar.Value = Progress;
                         Status_Label.Text = Progress + " % ";
                     }
@@ -343,7 +340,7 @@ namespace ParkingSensorsProgrammer
             {
                 // Only the echoed command 0x15 is checked. The rest of the 7-byte reply is not
                 // read.
-                if (Data_List[2] == (byte)'\x15')
+                if (Data_List[2] == 0x15)
                 {
                     return true;
                 }
@@ -355,7 +352,7 @@ namespace ParkingSensorsProgrammer
         {
             if (Data_List.Count >= 7)
             {
-                if (Data_List[2] == (byte)'\x18')
+                if (Data_List[2] == 0x18)
                 {
                     // The serial byte is shown in lower-case hex without padding. For example,
                     // 0x1A shows as "1a" and 0x05 shows as "5".
