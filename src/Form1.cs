@@ -218,15 +218,7 @@ namespace ParkingSensorsProgrammer
                         Progress_Bar.Value = 0;
                         // A fresh calculator is built for each run so progress follows the file
                         // and section chosen now, not those of an earlier burn.
-                        if (Upgrade_Progress_Calculator == null)
-                        {
-                            Upgrade_Progress_Calculator = new VERSION_UPGRADE_PROGRESS(Vesrion_Upgrade_File_Name, Vesrion_Upgrade_Section_Name);
-                        }
-                        else
-                        {
-                            Upgrade_Progress_Calculator = null;
-                            Upgrade_Progress_Calculator = new VERSION_UPGRADE_PROGRESS(Vesrion_Upgrade_File_Name, Vesrion_Upgrade_Section_Name);
-                        }
+                        Upgrade_Progress_Calculator = new VERSION_UPGRADE_PROGRESS(Vesrion_Upgrade_File_Name, Vesrion_Upgrade_Section_Name);
                              }
                 }
                 else
