@@ -614,9 +614,6 @@ namespace ParkingSensorsProgrammer
             this.Status_Label.Name = "Status_Label";
             this.Status_Label.Size = new System.Drawing.Size(0, 17);
             // 
-            // Port_Connection
-            // 
-            // 
             // label3
             // 
             this.label3.AutoSize = true;

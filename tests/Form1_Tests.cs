@@ -6,7 +6,7 @@ using ParkingSensorsProgrammer;
 using Xunit;
 
 /// <summary>
-/// One test a job, through Form1 as Program.Main shows it, with the test playing the unit.
+/// One test for each job, through Form1 as Program.Main shows it, with the test playing the unit.
 /// </summary>
 public class Form1_Tests
 {
